@@ -6,6 +6,7 @@ using HarmonyLib;
 
 namespace HostileArchitecture
 {
+    [HarmonyPatch]
     public abstract class GameManager_Patches
     {
         [HarmonyPatch(typeof(GameManager), nameof(GameManager.PlayerSpawnedInWorld))]
