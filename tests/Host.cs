@@ -10,14 +10,14 @@ namespace HostileArchitecture.Tests
 {
     public static class Host
     {
-        public static readonly string ModFolder = Path.Combine(Path.GetTempPath(), "HostileArchitecture.Tests." + Guid.NewGuid().ToString("N"));
+        public static readonly string ModFolder = Path.Combine(AppContext.BaseDirectory, "Mods", "HostileArchitecture");
         public static readonly WorldBase World = new WorldBase();
         private static readonly string shippedConfig = File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "config.json"));
 
         static Host()
         {
             Directory.CreateDirectory(ModFolder);
-            File.Copy(Path.Combine(AppContext.BaseDirectory, "GearsSettings.xml"), Path.Combine(ModFolder, "GearsSettings.xml"));
+            File.Copy(Path.Combine(AppContext.BaseDirectory, "GearsSettings.xml"), Path.Combine(ModFolder, "GearsSettings.xml"), true);
             new global::HostileArchitecture.HostileArchitecture().InitMod(new Mod { Path = ModFolder });
         }
 
