@@ -96,7 +96,7 @@ namespace HostileArchitecture
         {
             // Capacity is divided by the number of cells, so a large multi-block does not read as
             // harder just for its size.
-            return Mathf.CeilToInt(block.MaxDamage / GetSize(block));
+            return Mathf.CeilToInt((float)block.MaxDamage / GetSize(block));
         }
 
         public static float GetRelativeHardness(Block block, int damage)

@@ -208,11 +208,11 @@ namespace HostileArchitecture
         // override object.GetHashCode
         public override int GetHashCode()
         {
-            // Folds each value in turn into one hash by multiply and add.
+            // Folds each property in turn into one hash by multiply and add; like Equals, it leaves
+            // out the loggingEnabled field.
             int hashCode = -120736447;
             hashCode = hashCode * -1521134295 + ReturnDamage.GetHashCode();
             hashCode = hashCode * -1521134295 + BlockDamageFactor.GetHashCode();
-            hashCode = hashCode * -1521134295 + loggingEnabled.GetHashCode();
             hashCode = hashCode * -1521134295 + MinDamageDealt.GetHashCode();
             hashCode = hashCode * -1521134295 + MaxReturnedDamage.GetHashCode();
             hashCode = hashCode * -1521134295 + HardnessThresholdCurveStart.GetHashCode();
