@@ -172,14 +172,12 @@ namespace HostileArchitecture
                 // Slider strings are percents, so 25 stores 0.25.
                 sliMinDamageDealt.OnSettingChanged += (s, p) =>
                 {
-                    var i = float.Parse(p);
-                    Cfg.MinDamageDealt = i / 100;
+                    Cfg.MinDamageDealt = float.Parse(p) / 100;
                     updateSelector();
                 };
                 sliMaxReturnedDamage.OnSettingChanged += (s, p) =>
                 {
-                    var i = float.Parse(p);
-                    Cfg.MaxReturnedDamage = i / 100;
+                    Cfg.MaxReturnedDamage = float.Parse(p) / 100;
                     updateSelector();
                 };
 
